@@ -1,0 +1,9 @@
+namespace Jallavik.Client.DatabaseAddinCommons.CPPConstants
+{
+    public class resource
+    {
+        public resource()
+        {
+        }
+    }
+}
