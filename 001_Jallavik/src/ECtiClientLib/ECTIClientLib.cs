@@ -5,7 +5,7 @@ namespace ECtiClientLib
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
 
-    [Guid("A8AC4DC0-59B3-46EC-9CC1-AA0C166DAFAA"), ComImport, TypeIdentifier]
+    [Guid("A8AC4DC0-59B3-46EC-9CC1-AA0C166DAFAA"), ComImport]
     public interface IECOMContacts4 : IEnumerable
     {
         [MethodImpl(MethodImplOptions.InternalCall), DispId(-4)]
@@ -23,7 +23,7 @@ namespace ECtiClientLib
         void Clear();
     }
 
-    [Guid("925A196E-23A6-41A8-A19B-B4C58D869932"), TypeIdentifier, ComImport]
+    [Guid("925A196E-23A6-41A8-A19B-B4C58D869932"), ComImport]
     public interface IECOMLocationManager
     {
         [MethodImpl(MethodImplOptions.InternalCall), DispId(1)]
@@ -34,7 +34,7 @@ namespace ECtiClientLib
         string FormatNumberToDisplay([In, MarshalAs(UnmanagedType.BStr)] string bstrPhoneNumber);
     }
 
-    [Guid("E11CA9C9-C8AC-4916-B8DB-5A2F204CC85D"), ComImport, TypeIdentifier]
+    [Guid("E11CA9C9-C8AC-4916-B8DB-5A2F204CC85D"), ComImport]
     public interface IECOMLocationManagerEvents
     {
         [DispId(1), MethodImpl(MethodImplOptions.InternalCall)]
@@ -43,7 +43,7 @@ namespace ECtiClientLib
         void OnLocationInformationChanged([In, MarshalAs(UnmanagedType.BStr)] string bstrLocationID);
     }
 
-    [Guid("A936C995-6449-41AB-BDCF-10A82EC9A386"), TypeIdentifier, ComImport]
+    [Guid("A936C995-6449-41AB-BDCF-10A82EC9A386"), ComImport]
     public interface IECOMTask
     {
         [DispId(1)]
@@ -102,7 +102,7 @@ namespace ECtiClientLib
         int Privacy { [MethodImpl(MethodImplOptions.InternalCall), DispId(0x1b)] get; [MethodImpl(MethodImplOptions.InternalCall), DispId(0x1b)] [param: In] set; }
     }
 
-    [Guid("EFFC5488-AA38-41AE-B1BC-DBC041EE7650"), TypeIdentifier, ComImport]
+    [Guid("EFFC5488-AA38-41AE-B1BC-DBC041EE7650"), ComImport]
     public interface IECOMTasks : IEnumerable
     {
         [DispId(-4), MethodImpl(MethodImplOptions.InternalCall)]
