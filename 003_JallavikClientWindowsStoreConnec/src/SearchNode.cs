@@ -14,6 +14,7 @@ namespace Jallavik.Client.WindowsStoreConnector
     partial class SearchNode : ICOMDatabaseSearchNode
     {
         static Logger _log = LogManager.GetCurrentClassLogger();
+        WindowsContactsStore _windowsStore;
         public SearchNode(WindowsContactsStore store)
         {
             _windowsStore = store;

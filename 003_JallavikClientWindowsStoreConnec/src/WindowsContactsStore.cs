@@ -13,6 +13,12 @@ namespace Jallavik.Client.WindowsStoreConnector
 {
     public partial class WindowsContactsStore : AddinContactsCache
     {
+        const string msPeoplePFN = "Microsoft.People_8wekyb3d8bbwe";
+        ContactStore _contactsStore;
+        LauncherOptions _options;
+        Task _updateTask;
+        internal bool AreContactsAvailable { get; private set; }
+
         public WindowsContactsStore() : base(null, null)
         {
             this._options = new LauncherOptions();
@@ -31,6 +37,7 @@ namespace Jallavik.Client.WindowsStoreConnector
             }
 
             _contactsStore.ContactChanged += ContactsStore_ContactChanged;
+            ContactsStore_ContactChanged(_contactsStore, null);
         }
 
         IEnumerable<COMContact> GetAllContacts()

@@ -185,6 +185,7 @@ namespace Jallavik.Host
                     case "open-calendar": ((ICOMDatabaseCalendarFolder)AddIn).OpenCalendarFolder(); break;
                     case "folder": Folder(int.Parse(rest[0])); break;
                     case "choose-folder": ChooseFolder(int.Parse(rest[0]), rest.Length > 1 ? rest[1] : ""); break;
+                    case "mail": Mail(rest); break;
                     case "location": Locations.ChangeLocation(rest[0]); Console.WriteLine("location: " + rest[0]); break;
                     case "wait": Thread.Sleep(TimeSpan.FromSeconds(double.Parse(rest[0], System.Globalization.CultureInfo.InvariantCulture))); break;
                     default: Console.WriteLine("unknown command: " + words[0]); break;
@@ -353,6 +354,14 @@ namespace Jallavik.Host
             SetProperties(appointment, fields);
             ((ICOMDatabaseAppointmentInspector)AddIn).CreateAppointment(appointment, attendees?.Split(','));
             Console.WriteLine("create-appointment: done");
+        }
+
+        void Mail(string[] words)
+        {
+            var mail = new HostMail();
+            SetProperties(mail, Fields(words));
+            ((ICOMDatabaseMail)AddIn).ComposeMail(mail);
+            Console.WriteLine("mail: done");
         }
 
         void Folder(int type)
