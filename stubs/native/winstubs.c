@@ -130,7 +130,6 @@ struct IUnknown { const IUnknownVtbl *vtbl; };
 #define S_OK 0
 #define E_NOINTERFACE ((HRESULT)0x80004002)
 #define MK_E_UNAVAILABLE ((HRESULT)0x800401E3)
-#define MK_E_SYNTAX ((HRESULT)0x800401E4)
 
 static const GUID IID_IUnknown = { 0, 0, 0, { 0xC0, 0, 0, 0, 0, 0, 0, 0x46 } };
 
@@ -233,16 +232,14 @@ HRESULT GetActiveObject(const GUID *clsid, void *reserved, IUnknown **out)
     return *out ? S_OK : MK_E_UNAVAILABLE;
 }
 
-HRESULT CoGetObject(const wch *name, void *bindOpts, const GUID *iid, void **out)
+/* Mono does not apply PreserveSig=false to this import: it passes no out pointer and takes the
+   returned pointer as the object, so a name that is not registered gives a null object. */
+IUnknown *CoGetObject(const wch *name, void *bindOpts, const GUID *iid)
 {
     (void)bindOpts;
     (void)iid;
-    *out = NULL;
-    if (!name || wlen(name) < 6) return MK_E_SYNTAX;
-    IUnknown *obj = get_object(NULL, name);
-    if (!obj) return MK_E_UNAVAILABLE;
-    *out = obj;
-    return S_OK;
+    if (!name || wlen(name) < 6) return NULL;
+    return get_object(NULL, name);
 }
 
 /* ------------------------------------------------------------------ ELocation number formatting */

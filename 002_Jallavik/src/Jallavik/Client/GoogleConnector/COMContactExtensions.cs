@@ -40,7 +40,7 @@ namespace Jallavik.Client.GoogleConnector
 			c.InternalAdditionalProperties["PhotoUri"] = uri;
 		}
 
-		public static COMContact FromGoogleContact(Person input)
+		public static COMContact FromGoogleContact(this Person input)
 		{
 			COMContact c = new COMContact();
 			try
@@ -60,11 +60,11 @@ namespace Jallavik.Client.GoogleConnector
 					c.EMail = input.EmailAddresses.Single(x => x.Metadata.Primary == true).Value;
 					if (input.EmailAddresses.Count > 1)
 					{
-						c.EMail = input.EmailAddresses.First(x => x.Metadata.Primary != true).Value;
+						c.EMail2 = input.EmailAddresses.First(x => x.Metadata.Primary != true).Value;
 					}
 					if (input.EmailAddresses.Count > 2)
 					{
-						c.EMail = input.EmailAddresses.Last(x => x.Metadata.Primary != true).Value;
+						c.EMail3 = input.EmailAddresses.Last(x => x.Metadata.Primary != true).Value;
 					}
 					if (input.Names == null || input.Names.Count == 0)
 					{
@@ -250,7 +250,7 @@ namespace Jallavik.Client.GoogleConnector
 			}
 		}
 
-		public static Person ToGoogleContact(ECtiClientLib.IECOMContact4 contact)
+		public static Person ToGoogleContact(this ECtiClientLib.IECOMContact4 contact)
 		{
 			Person c = new Person();
 

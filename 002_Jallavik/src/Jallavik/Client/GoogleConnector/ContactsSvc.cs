@@ -31,6 +31,7 @@ namespace Jallavik.Client.GoogleConnector
         private SearchNode _owningSN;
         private List<ContactGroup> _contactGroups;
         private Dictionary<string, byte[]> _photoCache;
+        private AddinContactsCache _contacts;
 
         public ContactsSvc(GoogleConnector owningGoogleConnector, SearchNode owningSN)
         {

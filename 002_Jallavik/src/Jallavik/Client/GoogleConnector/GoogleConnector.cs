@@ -682,7 +682,7 @@ namespace Jallavik.Client.GoogleConnector
                     var cont = sn.GetContactsSvc().GetCache().FirstOrDefault(x => x.EntryID == bstrEntryID);
                     if (cont != null)
                     {
-                        pContact = cont;
+                        cont.CopyTo((ECtiClientLib.IECOMContact4)pContact);
                         return;
                     }
                 }
