@@ -64,7 +64,7 @@ class Store:
                 for event in calendar.get('events', []):
                     for time_ in (event['start'], event['end']):
                         for key in ('date', 'dateTime'):
-                            if time_.get(key, '').startswith('+'):
+                            if time_.get(key, '')[:1] in ('+', '-'):
                                 time_[key] = relative(time_[key])
         self.photos = {}
         for name, file in data.get('photos', {}).items():
@@ -191,7 +191,7 @@ class Handler(BaseHTTPRequestHandler):
                                     'emailAddresses': [{'value': account['email'], 'metadata': primary}]})
         if method == 'GET' and path == '/v1/people/me/connections':
             start = int(query.get('pageToken') or 0)
-            size = int(query.get('pageSize') or 100)
+            size = min(int(query.get('pageSize') or 100), 1000)
             fields = set(query.get('personFields', '').split(','))
             page = [{k: v for k, v in p.items() if k in fields or k in ('resourceName', 'etag')} for p in contacts[start:start + size]]
             result = {'connections': page, 'totalPeople': len(contacts)}
@@ -200,6 +200,9 @@ class Handler(BaseHTTPRequestHandler):
             return self.reply(200, result)
         if method == 'POST' and path == '/v1/people:createContact':
             person = json.loads(body)
+            for values in person.values():
+                for i, value in enumerate(values if isinstance(values, list) else []):
+                    value.setdefault('metadata', {'primary': i == 0, 'sourcePrimary': i == 0})
             with self.store.lock:
                 person['resourceName'] = 'people/c%d' % self.store.next_id
                 self.store.next_id += 1
@@ -245,8 +248,8 @@ class Handler(BaseHTTPRequestHandler):
 
 
 def relative(value):
-    """'+N' is the date N days from today, '+NTHH:MM:SS' that day's local time."""
-    days, _, clock = value[1:].partition('T')
+    """'+N' ('-N') is the date N days from (before) today, '+NTHH:MM:SS' that day's local time."""
+    days, _, clock = value.partition('T')
     day = datetime.date.today() + datetime.timedelta(days=int(days))
     if not clock:
         return day.isoformat()

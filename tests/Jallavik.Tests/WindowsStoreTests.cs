@@ -19,7 +19,7 @@ namespace Jallavik.Tests
 
         public WindowsStoreTests()
         {
-            var stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "stubs", "bin"));
+            var stubs = Path.Combine(GoogleFixture.Repository, "stubs", "bin");
             Environment.SetEnvironmentVariable("PATH", stubs + ":" + Environment.GetEnvironmentVariable("PATH"));
             Environment.SetEnvironmentVariable("JALLAVIK_WINDOWS_DATA", _root);
             Environment.SetEnvironmentVariable("JALLAVIK_LAUNCH_LOG", Path.Combine(_root, "launched.log"));
