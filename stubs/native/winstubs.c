@@ -617,9 +617,6 @@ uint32_t OEMGetOEMID(void)
     return oem_value("OEMID", value, sizeof value) ? (uint32_t)strtoul(value, NULL, 10) : 0;
 }
 
-void *OEMGetWizardTopBitmap(void) { return NULL; }
-void *OEMGetLogoBitmap(void) { return NULL; }
-
 /* Replaces each %KEY% that the OEM file names with its value, within maxLen characters. */
 void OEMConvertString(wch *s, uint32_t maxLen)
 {

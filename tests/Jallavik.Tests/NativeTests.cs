@@ -1,7 +1,9 @@
 using System;
+using System.IO;
 using System.Net;
 using Jallavik.Client.DatabaseAddinCommons;
 using Jallavik.Host;
+using Jallavik.Shared;
 using Xunit;
 
 namespace Jallavik.Tests
@@ -89,6 +91,26 @@ namespace Jallavik.Tests
             found = new ContactList();
             cache.DoPhoneSearch(new FindOptions { PhoneNo = "+492302*", MaxNumEntries = 2 }, found);
             Assert.Equal(2, found.Count);
+        }
+
+        [Fact]
+        public void OemStringsComeFromTheOemFile()
+        {
+            var file = Path.GetTempFileName();
+            File.WriteAllLines(file, new[] { "OEMID=2", "PN_CTICLIENT_SHORT=Jallavik Client", "COMPANYNAME=Jällavik" });
+            Environment.SetEnvironmentVariable("JALLAVIK_OEM_FILE", file);
+            try
+            {
+                Assert.Equal("Jällavik", Pcoem.OEMGetString(Pcoem.Constants.PCOEM_NameCompany));
+                Assert.Null(Pcoem.OEMGetString("UNKNOWN"));
+                Assert.Equal(Pcoem.PCOEMID.PCOEMID_CYNONEX, Pcoem.OEMGetOEMID());
+                Assert.Equal("About Jallavik Client by Jällavik %NONE%", Pcoem.OEMConvertString("About %PN_CTICLIENT_SHORT% by %COMPANYNAME% %NONE%", 100));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("JALLAVIK_OEM_FILE", null);
+                File.Delete(file);
+            }
         }
 
         [Fact]

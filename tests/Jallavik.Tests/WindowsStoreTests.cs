@@ -162,6 +162,21 @@ namespace Jallavik.Tests
         }
 
         [Fact]
+        public void ALocationChangeReformatsTheNumbersSearched()
+        {
+            File.AppendAllLines(Path.Combine(_root, "profile", "settings.ini"), new[] { "MyEMail=me@example.org", "Location.2=CountryCode=43;AreaCode=1;InternationalPrefix=00;NationalPrefix=0" });
+            Start();
+            Assert.Equal("me@example.org", PCObjectModel.GetCurrentUserEmail(out var error));
+            Assert.Null(error);
+            var phone = new FindOptions { PhoneSearch = true, PhoneNo = "+492302980012" };
+            Assert.Equal(1, _host.Search(phone, new string[0]).Count);
+            _host.Run("location 2");
+            Assert.Equal(0, _host.Search(phone, new string[0]).Count);
+            Assert.Equal(1, _host.Search(new FindOptions { PhoneSearch = true, PhoneNo = "+4323029800*" }, new string[0]).Count);
+            _host.Run("location 1");
+        }
+
+        [Fact]
         public void VCardPhoneAndAddressKindsMapToTheirFields()
         {
             Start();
