@@ -201,30 +201,52 @@ namespace Jallavik.Tests
             Assert.Equal(new object[] { "ev3", 2, 1, "Room ev3" }, new object[] { team.Single().EntryID, team.Single().Status, team.Single().Sensitivity, team.Single().Location });
         }
 
+        /// <summary>Plays the user of the dialog that the add-in shows next.</summary>
+        static Thread Answer(string dialog, Action<Form> answer)
+        {
+            var user = new Thread(() =>
+            {
+                for (int i = 0; i < 200; i++)
+                {
+                    Thread.Sleep(100);
+                    var form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == dialog);
+                    if (form != null && form.IsHandleCreated)
+                    {
+                        form.Invoke((Action)(() => answer(form)));
+                        return;
+                    }
+                }
+            });
+            user.Start();
+            return user;
+        }
+
+        [Fact]
+        public void AddingAnAccountShowsTheSignInDialog()
+        {
+            var host = StartMax();
+            string text = null;
+            var user = Answer("WaitForBrowserMsgBox", form =>
+            {
+                text = form.Controls.OfType<Label>().Single().Text;
+                form.CancelButton.PerformClick();
+            });
+            Assert.Null(((ICOMDatabaseContactSearch)host.AddIn).AddSearchNode(0));
+            user.Join();
+            Assert.Equal("Your browser opens now. Sign in to your Google account and allow access.", text);
+        }
+
         [Fact]
         public void FolderChoosersSaveWhatIsChosen()
         {
             var host = StartMax();
             host.Run("choose-folder 1 max@example.org");
 
-            var picker = new Thread(() =>
+            var picker = Answer("CalendarPicker", form =>
             {
-                for (int i = 0; i < 200; i++)
-                {
-                    Thread.Sleep(100);
-                    var form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "CalendarPicker");
-                    if (form != null && form.IsHandleCreated)
-                    {
-                        form.Invoke((Action)(() =>
-                        {
-                            form.Controls.OfType<CheckedListBox>().Single().SetItemChecked(1, true);
-                            form.AcceptButton.PerformClick();
-                        }));
-                        return;
-                    }
-                }
+                form.Controls.OfType<CheckedListBox>().Single().SetItemChecked(1, true);
+                form.AcceptButton.PerformClick();
             });
-            picker.Start();
             host.Run("choose-folder 3");
             picker.Join();
             Assert.Equal("max@example.org:max@example.org§max@example.org:team@group.calendar.google.com", host.Settings["CalendarFolderEntryID"]);
