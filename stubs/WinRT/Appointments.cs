@@ -59,7 +59,7 @@ namespace Windows.ApplicationModel.Appointments
         {
             Appointment a = null;
             DateTimeOffset? end = null;
-            foreach (var line in VCardLines(text))
+            foreach (var line in VCard.Unfold(text))
             {
                 int colon = line.IndexOf(':');
                 if (colon < 0)
@@ -89,9 +89,9 @@ namespace Windows.ApplicationModel.Appointments
                 }
                 else if (name == "DTEND") end = Date(value);
                 else if (name == "DURATION") a.Duration = global::System.Xml.XmlConvert.ToTimeSpan(value);
-                else if (name == "SUMMARY") a.Subject = Unescape(value);
-                else if (name == "LOCATION") a.Location = Unescape(value);
-                else if (name == "DESCRIPTION") a.Details = Unescape(value);
+                else if (name == "SUMMARY") a.Subject = VCard.Unescape(value);
+                else if (name == "LOCATION") a.Location = VCard.Unescape(value);
+                else if (name == "DESCRIPTION") a.Details = VCard.Unescape(value);
                 else if (name == "UID") a.RoamingId = value;
                 else if (name == "CLASS") a.Sensitivity = value == "PUBLIC" ? AppointmentSensitivity.Public : AppointmentSensitivity.Private;
                 else if (name == "TRANSP" && value == "TRANSPARENT") a.BusyStatus = AppointmentBusyStatus.Free;
@@ -124,24 +124,6 @@ namespace Windows.ApplicationModel.Appointments
             var utc = value.EndsWith("Z");
             var time = DateTime.ParseExact(value.TrimEnd('Z'), "yyyyMMdd'T'HHmmss", CultureInfo.InvariantCulture, utc ? DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal : DateTimeStyles.AssumeLocal);
             return utc ? new DateTimeOffset(time, TimeSpan.Zero) : new DateTimeOffset(time);
-        }
-
-        static IEnumerable<string> VCardLines(string text)
-        {
-            var lines = new List<string>();
-            foreach (var raw in text.Replace("\r\n", "\n").Split('\n'))
-            {
-                if ((raw.StartsWith(" ") || raw.StartsWith("\t")) && lines.Count > 0)
-                    lines[lines.Count - 1] += raw.Substring(1);
-                else if (raw.Length > 0)
-                    lines.Add(raw);
-            }
-            return lines;
-        }
-
-        static string Unescape(string s)
-        {
-            return s.Replace("\\n", "\n").Replace("\\N", "\n").Replace("\\,", ",").Replace("\\;", ";").Replace("\\\\", "\\");
         }
     }
 
