@@ -111,9 +111,10 @@ namespace Jallavik.Tests
             var log = Path.Combine(_root, "launched.log");
             for (int i = 0; i < 100 && (!File.Exists(log) || File.ReadAllLines(log).Length < 2); i++)
                 Thread.Sleep(50);
+            // both launches run on their own tasks, in either order
             var launched = File.ReadAllLines(log);
-            Assert.Equal("ms-people:viewcontact?ContactId=Work/max", launched[0]);
-            var vcard = Uri.UnescapeDataString(launched[1]);
+            Assert.Contains("ms-people:viewcontact?ContactId=Work/max", launched);
+            var vcard = Uri.UnescapeDataString(launched.Single(l => l.Contains("Contact=BEGIN")));
             Assert.StartsWith("ms-people:viewcontact?Contact=BEGIN:VCARD", vcard);
             Assert.Contains("N:Neu;Anna;;;", vcard);
             Assert.Contains("TEL;TYPE=CELL:+49172555", vcard);
