@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using ECtiClientLib;
 using Jallavik.Client.DatabaseAddinCommons;
@@ -83,6 +84,17 @@ namespace Jallavik.Tests
             Assert.Equal(2, icons.GetLength(1));
             Assert.Equal((byte)32, icons.GetValue(0, 1));
             Assert.Equal(images[1], (byte[])icons.GetValue(1, 1));
+        }
+
+        [Fact]
+        public void DetailSearchByUserNamePassesOverContactsWithoutThatField()
+        {
+            var cache = new AddinContactsCache(null, null);
+            cache.Add(new COMContact { DisplayName = "Max Muster", EMail = "max@example.org" });
+            cache.Add(new COMContact { DisplayName = "Ole Berg", CtiServerUserName = "ole@berg.test" });
+            var found = new Host.ContactList();
+            cache.DoDetailSearch(new Host.FindOptions { UserName = "ole@berg.test" }, found);
+            Assert.Equal("Ole Berg", ((IECOMContact4)found.Items.Single()).DisplayName);
         }
 
         [Fact]

@@ -221,7 +221,7 @@ namespace Jallavik.Client.DatabaseAddinCommons
                 throw new ArgumentException("fields.count == 0");
             foreach (string field in fields)
             {
-                if (EmailCompare(field, pattern))
+                if (field != null && EmailCompare(field, pattern))
                     return true;
             }
             return false;
