@@ -18,8 +18,13 @@ namespace Jallavik.Client.WindowsStoreConnector
     public sealed class WindowsStoreConnector : ICOMAddInDatabase, ICOMDatabaseContactBase, ICOMDatabaseContactInspector, ICOMDatabaseAppointmentBase, ICOMDatabaseMail
     {
         static Logger _log = LogManager.GetCurrentClassLogger();
+        static ECtiClientLogger _ectilogger;
         LocationManager _locManager;
         WindowsContactsStore _store;
+        AppointmentStore _calendar;
+        ICOMDatabaseAppointmentNotify _notify;
+        int _daysSpan;
+        IECOMAppointments _appointments;
 
         #region ICOMAddInDatabase
         public string GetDatabaseName()
@@ -39,6 +44,7 @@ namespace Jallavik.Client.WindowsStoreConnector
 
         public void Init()
         {
+            _ectilogger = new ECtiClientLogger();
             _log.Info("Translations.LoadTranslation: {0}", Translations.LoadTranslation());
             if (!Statics.IsWindowsStoreEnabled || !Helper.IsWCSRegistryKeyEnabled())
             {
@@ -54,6 +60,7 @@ namespace Jallavik.Client.WindowsStoreConnector
         {
             _locManager?.Exit();
             _store?.Close();
+            _ectilogger?.Dispose();
         }
 
         public ICOMDatabaseSearchNode CreateSearchNode()
@@ -143,17 +150,46 @@ namespace Jallavik.Client.WindowsStoreConnector
         #region ICOMDatabaseAppointmentBase
         public void AttachAppointmentNotify(ICOMDatabaseAppointmentNotify pAppointmentNotify, int lDaysSpan, object pAppointments)
         {
-            var calendar = AppointmentManager.RequestStoreAsync(AppointmentStoreAccessType.AllCalendarsReadOnly).Result;
-            var appointments = (IECOMAppointments)pAppointments;
-            foreach (var appointment in calendar.FindAppointmentsAsync(DateTimeOffset.Now, TimeSpan.FromDays(lDaysSpan)).Result)
+            DetachAppointmentNotify(pAppointmentNotify);
+            lock (this)
             {
-                appointments.Add(COMAppointment.FromWinAppointment(appointment));
+                _calendar = AppointmentManager.RequestStoreAsync(AppointmentStoreAccessType.AllCalendarsReadOnly).Result;
+                _notify = pAppointmentNotify;
+                _daysSpan = lDaysSpan;
+                _appointments = (IECOMAppointments)pAppointments;
+                _calendar.StoreChanged += Calendar_StoreChanged;
             }
-            pAppointmentNotify.OnAppointmentsReload(pAppointments);
+            Calendar_StoreChanged(_calendar, null);
+        }
+
+        void Calendar_StoreChanged(AppointmentStore sender, AppointmentStoreChangedEventArgs args)
+        {
+            lock (this)
+            {
+                if (_notify == null || sender != _calendar)
+                {
+                    return;
+                }
+                _appointments.Clear();
+                foreach (var appointment in sender.FindAppointmentsAsync(DateTimeOffset.Now, TimeSpan.FromDays(_daysSpan)).Result)
+                {
+                    _appointments.Add(COMAppointment.FromWinAppointment(appointment));
+                }
+                _notify.OnAppointmentsReload(_appointments);
+            }
         }
 
         public void DetachAppointmentNotify(ICOMDatabaseAppointmentNotify pAppointmentNotify)
         {
+            lock (this)
+            {
+                if (_calendar != null)
+                {
+                    _calendar.StoreChanged -= Calendar_StoreChanged;
+                }
+                _calendar = null;
+                _notify = null;
+            }
         }
         #endregion
 

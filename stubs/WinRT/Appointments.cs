@@ -1,5 +1,5 @@
 // Stand-in for the Windows Runtime calendar (Windows.ApplicationModel.Appointments) on Linux,
-// backed by iCalendar files: <data folder>/Appointments/*.ics.
+// backed by iCalendar files: <data folder>/Appointments/*.ics, watched for changes.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -42,14 +42,28 @@ namespace Windows.ApplicationModel.Appointments
         public string Subject { get; set; }
     }
 
+    public class AppointmentStoreChangedEventArgs
+    {
+    }
+
     public class AppointmentStore
     {
+        readonly FileSystemWatcher _watcher;
+
+        internal AppointmentStore()
+        {
+            _watcher = StandInFolder.Watch(Folder, () => StoreChanged?.Invoke(this, new AppointmentStoreChangedEventArgs()));
+        }
+
+        static string Folder { get { return StandInFolder.Of("Appointments"); } }
+
+        /// <summary>Raised for every change of a file in the Appointments folder.</summary>
+        public event TypedEventHandler<AppointmentStore, AppointmentStoreChangedEventArgs> StoreChanged;
+
         /// <summary>The appointments that overlap the range, in start order.</summary>
         public Task<IReadOnlyList<Appointment>> FindAppointmentsAsync(DateTimeOffset rangeStart, TimeSpan rangeLength)
         {
-            var folder = StandInFolder.Of("Appointments");
-            Directory.CreateDirectory(folder);
-            IReadOnlyList<Appointment> found = Directory.GetFiles(folder, "*.ics").SelectMany(f => Read(File.ReadAllText(f)))
+            IReadOnlyList<Appointment> found = Directory.GetFiles(Folder, "*.ics").SelectMany(f => Read(File.ReadAllText(f)))
                 .Where(a => a.StartTime < rangeStart + rangeLength && a.StartTime + a.Duration > rangeStart)
                 .OrderBy(a => a.StartTime).ToList();
             return Task.FromResult(found);
@@ -116,14 +130,14 @@ namespace Windows.ApplicationModel.Appointments
             }
         }
 
-        /// <summary>yyyyMMdd, yyyyMMddTHHmmss (local) or yyyyMMddTHHmmssZ (UTC).</summary>
+        /// <summary>yyyyMMdd, yyyyMMddTHHmmss (local) or yyyyMMddTHHmmssZ (UTC), in the local offset as Windows gives them.</summary>
         static DateTimeOffset Date(string value)
         {
             if (value.Length == 8)
                 return new DateTimeOffset(DateTime.ParseExact(value, "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal));
             var utc = value.EndsWith("Z");
             var time = DateTime.ParseExact(value.TrimEnd('Z'), "yyyyMMdd'T'HHmmss", CultureInfo.InvariantCulture, utc ? DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal : DateTimeStyles.AssumeLocal);
-            return utc ? new DateTimeOffset(time, TimeSpan.Zero) : new DateTimeOffset(time);
+            return utc ? new DateTimeOffset(time, TimeSpan.Zero).ToLocalTime() : new DateTimeOffset(time);
         }
     }
 

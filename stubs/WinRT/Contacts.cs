@@ -114,14 +114,7 @@ namespace Windows.ApplicationModel.Contacts
 
         internal ContactStore()
         {
-            Directory.CreateDirectory(Folder);
-            _watcher = new FileSystemWatcher(Folder) { IncludeSubdirectories = true };
-            FileSystemEventHandler changed = (s, e) => ContactChanged?.Invoke(this, new ContactChangedEventArgs());
-            _watcher.Changed += changed;
-            _watcher.Created += changed;
-            _watcher.Deleted += changed;
-            _watcher.Renamed += (s, e) => changed(s, e);
-            _watcher.EnableRaisingEvents = true;
+            _watcher = StandInFolder.Watch(Folder, () => ContactChanged?.Invoke(this, new ContactChangedEventArgs()));
         }
 
         internal static string Folder { get { return StandInFolder.Of("Contacts"); } }
@@ -188,7 +181,7 @@ namespace Windows.ApplicationModel.Contacts
                 switch (name)
                 {
                     case "BEGIN":
-                        contact = new Contact { ContactListId = listName, Id = listName + "/" + Path.GetFileNameWithoutExtension(file) + (index > 0 ? "#" + index : "") };
+                        contact = new Contact { ContactListId = listName, Id = listName + "/" + Path.GetFileNameWithoutExtension(file) + (index > 0 ? "~" + index : "") };
                         break;
                     case "END":
                         if (contact != null)

@@ -25,6 +25,20 @@ namespace Windows.Foundation
         {
             return Path.Combine(Root, name);
         }
+
+        /// <summary>Calls changed for every change of a file in the folder (made if missing) or below it.</summary>
+        public static FileSystemWatcher Watch(string folder, Action changed)
+        {
+            Directory.CreateDirectory(folder);
+            var watcher = new FileSystemWatcher(folder) { IncludeSubdirectories = true };
+            FileSystemEventHandler handler = (s, e) => changed();
+            watcher.Changed += handler;
+            watcher.Created += handler;
+            watcher.Deleted += handler;
+            watcher.Renamed += (s, e) => changed();
+            watcher.EnableRaisingEvents = true;
+            return watcher;
+        }
     }
 }
 

@@ -59,7 +59,18 @@ namespace Jallavik.Tests
         [Fact]
         public void StartUpLoadsEveryContactAndFollowsTheFolder()
         {
-            Start();
+            var console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(output));
+            try
+            {
+                Start();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Contains("log info [Jallavik.Client.WindowsStoreConnector.WindowsStoreConnector] Translations.LoadTranslation: ", output.ToString());
             var max = _host.GetContact("Work/max", "Work");
             Assert.Equal("Max Muster", max.DisplayName);
             Assert.Equal("DB38", max.EntryIDDB);
@@ -140,6 +151,16 @@ namespace Jallavik.Tests
             Assert.Equal(new object[] { "Holiday", 1, 0, 0, 1440 }, new object[] { holiday.Subject, holiday.AllDay, holiday.Status, holiday.Sensitivity, holiday.Duration });
             var team = (IECOMAppointment)list[2];
             Assert.Equal(new object[] { "Team", 3, 2, "ev1" }, new object[] { team.Subject, team.Status, team.Sensitivity, team.EntryID });
+
+            Write("Appointments/more.ics", "BEGIN:VCALENDAR", "BEGIN:VEVENT", "UID:ev4", "DTSTART:" + day + "T120000Z", "DTEND:" + day + "T130000Z", "SUMMARY:Lunch", "END:VEVENT", "END:VCALENDAR");
+            for (int i = 0; i < 100 && list.Count < 3; i++)
+                Thread.Sleep(50);
+            ((ICOMDatabaseAppointmentBase)_host.AddIn).DetachAppointmentNotify(notify);
+            Assert.Equal("Lunch", ((IECOMAppointment)list[3]).Subject);
+            var reloads = notify.Reloads;
+            File.Delete(Path.Combine(_root, "Appointments/more.ics"));
+            Thread.Sleep(500);
+            Assert.Equal(new[] { reloads, 3 }, new[] { notify.Reloads, list.Count });
 
             _host.Run("mail Subject=Hello To=a@x.org;b@x.org Cc=c@x.org Bcc=d@x.org BodyHTML=<p>Hi</p>");
             var mail = File.ReadAllText(Directory.GetFiles(Path.Combine(_root, "Outbox")).Single());
