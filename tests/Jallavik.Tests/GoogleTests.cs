@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using ECtiClientDatabaseLib;
@@ -123,7 +124,10 @@ namespace Jallavik.Tests
         [Fact]
         public void AContactByEntryIdFillsTheHostsContact()
         {
-            var host = StartMax();
+            var host = Start(_google.Profile(GoogleFixture.Settings, "max@example.org", "ole@example.org"), 5);
+            var found = (IECOMContact4)host.Search(new FindOptions { MultifieldSearch = true, LastName = "berg" }, new string[0])[1];
+            var ole = host.GetContact(found.EntryID, found.EntryIDStore);
+            Assert.Equal(new[] { "Ole Berg", "people/c101", "ole@example.org" }, new[] { ole.DisplayName, ole.EntryID, ole.EntryIDStore });
             var erika = host.GetContact("people/c101", "max@example.org");
             Assert.Equal(new[] { "Erika Mustermann", "erika@example.org", "erika2@example.org", "erika3@example.org", "DB39" },
                 new[] { erika.DisplayName, erika.EMail, erika.EMail2, erika.EMail3, erika.EntryIDDB });
@@ -151,7 +155,7 @@ namespace Jallavik.Tests
         [Fact]
         public void BrowserJobsComputeTheirUrls()
         {
-            var profile = _google.Profile(GoogleFixture.Settings, "max@example.org");
+            var profile = _google.Profile(GoogleFixture.Settings, "max@example.org", "ole@example.org");
             var start = new ProcessStartInfo("mono", Path.Combine(GoogleFixture.Repository, "stubs", "Host", "bin", "Debug", "Host.exe") + " " + typeof(GoogleConnector).Assembly.Location + " " + profile)
             {
                 UseShellExecute = false,
@@ -166,13 +170,20 @@ namespace Jallavik.Tests
             {
                 var error = host.StandardError.ReadToEndAsync();
                 host.StandardInput.WriteLine("wait 5");
-                host.StandardInput.WriteLine("open-contact people/c101 max@example.org");
+                host.StandardInput.WriteLine("search berg");
+                Match ole;
+                do
+                    ole = Regex.Match(host.StandardOutput.ReadLine(), @"^  Ole Berg \[(\S+) / (\S+) /|^found: 0");
+                while (!ole.Success);
+                host.StandardInput.WriteLine("open-contact " + ole.Groups[1] + " " + ole.Groups[2]);
                 host.StandardInput.WriteLine("create-appointment Subject=Lunch talk Location=Cafe Start=2030-01-02T12:00:00Z End=2030-01-02T13:00:00Z Body=Plans attendees=a@x.org,b@x.org");
                 host.StandardInput.WriteLine("open-calendar");
                 host.StandardInput.WriteLine("exit");
                 output = host.StandardOutput.ReadToEnd() + error.Result;
                 host.WaitForExit();
             }
+            Assert.Contains("own store: yes", output);
+            Assert.DoesNotContain("fallback to default", output);
             Assert.Contains("Couldn't find executable https://contacts.google.com/person/c101", output);
             Assert.Contains("Couldn't find executable https://calendar.google.com/calendar/r/eventedit?add=a%40x.org%2Cb%40x.org&text=Lunch%20talk&location=Cafe&dates=20300102T120000Z/20300102T130000Z&details=Plans", output);
             Assert.Contains("Couldn't find executable https://calendar.google.com/calendar/render", output);
@@ -198,7 +209,7 @@ namespace Jallavik.Tests
             Assert.Equal(new object[] { 1, 0, 0, 1440 }, new object[] { primary[1].AllDay, primary[1].Status, primary[1].Sensitivity, primary[1].Duration });
 
             var team = Appointments(StartMax("CalendarFolderEntryID=max@example.org:team@group.calendar.google.com"));
-            Assert.Equal(new object[] { "ev3", 2, 1, "Room ev3" }, new object[] { team.Single().EntryID, team.Single().Status, team.Single().Sensitivity, team.Single().Location });
+            Assert.Equal(new object[] { "ev3", 2, 2, "Room ev3" }, new object[] { team.Single().EntryID, team.Single().Status, team.Single().Sensitivity, team.Single().Location });
         }
 
         /// <summary>Plays the user of the dialog that the add-in shows next.</summary>

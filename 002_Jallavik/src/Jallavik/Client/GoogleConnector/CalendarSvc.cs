@@ -173,10 +173,8 @@ namespace Jallavik.Client.GoogleConnector
             switch (ev.Visibility)
             {
                 case "private":
-                    appointment.Sensitivity = 2;
-                    break;
                 case "confidential":
-                    appointment.Sensitivity = 1;
+                    appointment.Sensitivity = 2;
                     break;
                 default:
                     appointment.Sensitivity = 0;

@@ -220,6 +220,7 @@ namespace Jallavik.Client.GoogleConnector
                             contacts.AddRange(response.Connections.Select(x => x.FromGoogleContact()).ToList());
                             request.PageToken = response.NextPageToken;
                         } while (!string.IsNullOrEmpty(request.PageToken));
+                        contacts.ForEach(x => { if (x != null) x.EntryIDStore = _owningSN._email; });
 
                         foreach (COMContact contact in contacts.Where(x => x != null && x.GetPhotoUri() != null))
                         {
