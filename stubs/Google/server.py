@@ -3,7 +3,7 @@
 API and the photo host, fed from a JSON data file (see README.md). The add-in reaches it unchanged:
 the host process gets https_proxy/http_proxy=http://127.0.0.1:PORT, and this proxy answers CONNECT
 itself, ending TLS with a certificate for the Google hosts that it makes with openssl at first start
-and trusts for Mono with cert-sync --user.
+and trusts for Mono with cert-sync --user at every start.
 
     server.py serve --data DATA.json [--port N] [--state DIR]
     server.py signin EMAIL --data DATA.json --profile HOST_PROFILE
@@ -82,7 +82,7 @@ def ensure_certificate(state):
         subprocess.run(['openssl', 'req', '-x509', '-newkey', 'rsa:2048', '-nodes', '-keyout', key, '-out', cert,
                         '-days', '3650', '-subj', '/CN=google-stand-in', '-addext', 'subjectAltName=' + san],
                        check=True, capture_output=True)
-        subprocess.run(['cert-sync', '--user', cert], check=True, capture_output=True)
+    subprocess.run(['cert-sync', '--user', cert], check=True, capture_output=True)
     return cert, key
 
 
@@ -204,6 +204,9 @@ class Handler(BaseHTTPRequestHandler):
                 for i, value in enumerate(values if isinstance(values, list) else []):
                     value.setdefault('metadata', {'primary': i == 0, 'sourcePrimary': i == 0})
             with self.store.lock:
+                taken = {p.get('resourceName') for p in contacts}
+                while 'people/c%d' % self.store.next_id in taken:
+                    self.store.next_id += 1
                 person['resourceName'] = 'people/c%d' % self.store.next_id
                 self.store.next_id += 1
                 contacts.append(person)
