@@ -1,7 +1,7 @@
 /*
  * Stand-in for the Windows DLLs that the add-ins import, for Linux/Mono (one library, reached
  * through the dllmaps in Jallavik.Client.DatabaseAddinCommons.dll.config):
- *   kernel32  FindNLSString                         - case-insensitive search in UTF-16 text
+ *   kernel32  FindNLSString                         - search in UTF-16 text, ignoring case and accents
  *   oleaut32  GetActiveObject, ole32 CoGetObject    - the host's running objects, which the host
  *             stand-in registers with JallavikRegisterActiveObject / JallavikRegisterNamedObject
  *   ELocation SetLocationData, SetCurrentLocationID, FormatNumberSupercanonicEx - number formatting
@@ -82,6 +82,10 @@ static wch fold(wch c)
 
 static int nonspacing(wch c) { return c >= 0x300 && c <= 0x36F; }
 
+/* Base letters of the precomposed Latin-1 letters from 0xC0 ('.' where there is none). */
+static const char latin1_base[] = "AAAAAA.CEEEEIIII.NOOOOO..UUUUY..aaaaaa.ceeeeiiii.nooooo..uuuuy.y";
+static wch base(wch c) { return c >= 0xC0 && c <= 0xFF && latin1_base[c - 0xC0] != '.' ? (wch)latin1_base[c - 0xC0] : c; }
+
 /* Length of source matched by find at src, or -1. */
 static int match_at(const wch *src, int slen, const wch *find, int flen, uint32_t flags)
 {
@@ -93,6 +97,7 @@ static int match_at(const wch *src, int slen, const wch *find, int flen, uint32_
         }
         if (i >= slen) return -1;
         wch a = src[i], b = find[j];
+        if (flags & NORM_IGNORENONSPACE) { a = base(a); b = base(b); }
         if (flags & NORM_IGNORECASE) { a = fold(a); b = fold(b); }
         if (a != b) return -1;
         i++; j++;
@@ -302,7 +307,8 @@ void SetCurrentLocationID(const wch *id)
 
 static int starts(const char *s, const char *prefix) { return prefix[0] && !strncmp(s, prefix, strlen(prefix)); }
 
-/* "+", country code, area code, subscriber digits; with options & 1 a '-' before the extension. */
+/* "+", country code, area code, subscriber digits; with options & 1 a '-' before the extension.
+   A "(0)" after the country code is the national prefix and is dropped. */
 void FormatNumberSupercanonicEx(const wch *number, uint32_t options, wch **result, int size)
 {
     char digits[256], out[300];
@@ -313,6 +319,7 @@ void FormatNumberSupercanonicEx(const wch *number, uint32_t options, wch **resul
         wch c = number[i];
         if (c >= '0' && c <= '9') digits[nd++] = (char)c;
         else if (c == '+' && nd == 0) plus = 1;
+        else if (c == '(' && nd > 0 && i + 2 < n && number[i + 1] == '0' && number[i + 2] == ')') i += 2;
         else if (c == '-' && nd > 0) dash = nd;
     }
     digits[nd] = 0;
