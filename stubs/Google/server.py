@@ -75,12 +75,13 @@ class Store:
 
 
 def ensure_certificate(state):
+    """Each state's certificate has a subject of its own: Mono's store files certificates by subject."""
     cert, key = os.path.join(state, 'cert.pem'), os.path.join(state, 'key.pem')
     if not os.path.exists(cert):
         os.makedirs(state, exist_ok=True)
         san = ','.join('DNS:' + h for h in HOSTS)
         subprocess.run(['openssl', 'req', '-x509', '-newkey', 'rsa:2048', '-nodes', '-keyout', key, '-out', cert,
-                        '-days', '3650', '-subj', '/CN=google-stand-in', '-addext', 'subjectAltName=' + san],
+                        '-days', '3650', '-subj', '/CN=google-stand-in ' + os.urandom(6).hex(), '-addext', 'subjectAltName=' + san],
                        check=True, capture_output=True)
     subprocess.run(['cert-sync', '--user', cert], check=True, capture_output=True)
     return cert, key
