@@ -139,8 +139,13 @@ namespace Jallavik.Tests
         public void ACreatedContactAndItsPhotoReachTheServer()
         {
             var host = Start(_google.Profile(GoogleFixture.Settings, "anna@example.org"), 0);
-            for (int i = 0; i < 100 && Record.Exception(() => host.Nodes[0].Initialize()) != null; i++)
+            // the node is Available before it joins the valid nodes, which the system informations list
+            object infos = null;
+            for (int i = 0; i < 100 && (infos as Array)?.GetLength(1) != 2; i++)
+            {
                 Thread.Sleep(100);
+                host.AddIn.GetAddInSystemInformations(out infos);
+            }
             var contact = new HostContact { FirstName = "Anna", LastName = "Neu", DisplayName = "Anna Neu", EMail = "anna@example.org", Company = "Neu AG", PhoneMobile = "0172 555" };
             contact.SetBinaryFieldValue("jpegPhoto", File.ReadAllBytes(Path.Combine(_google.Root, "photo.png")));
             // the contact is then opened in the browser, which Mono cannot start
@@ -171,10 +176,14 @@ namespace Jallavik.Tests
                 var error = host.StandardError.ReadToEndAsync();
                 host.StandardInput.WriteLine("wait 5");
                 host.StandardInput.WriteLine("search berg");
-                Match ole;
-                do
-                    ole = Regex.Match(host.StandardOutput.ReadLine(), @"^  Ole Berg \[(\S+) / (\S+) /|^found: 0");
-                while (!ole.Success);
+                var ole = Match.Empty;
+                for (int tries = 0; tries < 20 && !ole.Success;)
+                {
+                    var line = host.StandardOutput.ReadLine();
+                    ole = Regex.Match(line, @"^  Ole Berg \[(\S+) / (\S+) /");
+                    if (line == "found: 0" && ++tries < 20)
+                        host.StandardInput.WriteLine("wait 0.5\nsearch berg");
+                }
                 host.StandardInput.WriteLine("open-contact " + ole.Groups[1] + " " + ole.Groups[2]);
                 host.StandardInput.WriteLine("create-appointment Subject=Lunch talk Location=Cafe Start=2030-01-02T12:00:00Z End=2030-01-02T13:00:00Z Body=Plans attendees=a@x.org,b@x.org");
                 host.StandardInput.WriteLine("open-calendar");
