@@ -565,21 +565,24 @@ uint32_t CredUIPromptForWindowsCredentials(void *info, int error, uint32_t *pack
     return 0;
 }
 
+/* The lengths are the buffers' sizes in characters going in, and the characters written, the
+ * terminating NUL included, coming out; a buffer too small fails with the size it needs. */
 int CredUnPackAuthenticationBuffer(int flags, const uint8_t *buffer, uint32_t size, wch *user, int *userLen,
                                    wch *domain, int *domainLen, wch *password, int *passwordLen)
 {
     (void)flags;
-    if (!buffer || size < 4) { errno = ERROR_INVALID_PARAMETER; return 0; }
+    if (!buffer || size < 4 || !userLen || !domainLen || !passwordLen) { errno = ERROR_INVALID_PARAMETER; return 0; }
     const wch *u = (const wch *)buffer, *p = u + wlen(u) + 1;
-    int ul = (int)wlen(u), pl = (int)wlen(p);
-    if (ul > 254) ul = 254;
-    if (pl > 126) pl = 126; /* the caller's password buffer holds 255 bytes */
-    if (user) { memcpy(user, u, ul * 2); user[ul] = 0; }
+    int ul = (int)wlen(u) + 1, pl = (int)wlen(p) + 1;
+    if (*userLen < ul || *domainLen < 1 || *passwordLen < pl) {
+        *userLen = ul; *domainLen = 1; *passwordLen = pl;
+        errno = ERROR_INSUFFICIENT_BUFFER;
+        return 0;
+    }
+    if (user) memcpy(user, u, ul * 2);
     if (domain) domain[0] = 0;
-    if (password) { memcpy(password, p, pl * 2); password[pl] = 0; }
-    if (userLen) *userLen = ul;
-    if (domainLen) *domainLen = 0;
-    if (passwordLen) *passwordLen = pl;
+    if (password) memcpy(password, p, pl * 2);
+    *userLen = ul; *domainLen = 1; *passwordLen = pl;
     return 1;
 }
 

@@ -23,7 +23,7 @@ namespace Jallavik.Tests
             Assert.Equal("Muster", source.GetFieldValue("LastName"));
             Assert.Equal("1", source.GetFieldValue("PrivateContact"));
             Assert.Equal("", source.GetFieldValue("NoSuchField"));
-            Assert.Throws<System.Collections.Generic.KeyNotFoundException>(() => source.GetBinaryFieldValue("ignored"));
+            Assert.Null(source.GetBinaryFieldValue("ignored"));
 
             var target = new COMContact();
             source.CopyTo(target);
@@ -95,6 +95,14 @@ namespace Jallavik.Tests
             var found = new Host.ContactList();
             cache.DoDetailSearch(new Host.FindOptions { UserName = "ole@berg.test" }, found);
             Assert.Equal("Ole Berg", ((IECOMContact4)found.Items.Single()).DisplayName);
+        }
+
+        [Fact]
+        public void TheHostLoggerCanBeDisposedTwice()
+        {
+            var logger = new ECtiClientLogger();
+            logger.Dispose();
+            logger.Dispose();
         }
 
         [Fact]

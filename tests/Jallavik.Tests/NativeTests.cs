@@ -39,6 +39,7 @@ namespace Jallavik.Tests
             Assert.True(SearchHelpers.WildcardCompare("Hans-Peter Müller", "*mül?er"));
             Assert.False(SearchHelpers.WildcardCompare("Hans Müller", "müller"));
             Assert.False(SearchHelpers.WildcardCompare("Müll", "müller"));
+            Assert.False(SearchHelpers.WildcardCompare("Müllers", "*müller"));
             Assert.True(SearchHelpers.MultifieldWildcardCompare("max mus", "Muster", "Max", null));
             Assert.False(SearchHelpers.MultifieldWildcardCompare("max otto", "Muster", "Max"));
             Assert.True(SearchHelpers.EmailCompare("SMTP:max@example.org", "max@*"));
@@ -124,6 +125,30 @@ namespace Jallavik.Tests
             Assert.Equal(1, WinAPICredentialManager.DeleteCredentialsFromStore(target));
             Assert.Null(WinAPICredentialManager.GetCredentialsFromStore(target));
             Assert.Equal(0, WinAPICredentialManager.DeleteCredentialsFromStore(target));
+        }
+
+        [Fact]
+        public void CredentialPromptsGiveWhatWasEnteredOrNullWhenCancelled()
+        {
+            var password = new string('x', 200) + "!";
+            Environment.SetEnvironmentVariable("JALLAVIK_CREDUI_USER", "max");
+            Environment.SetEnvironmentVariable("JALLAVIK_CREDUI_PASSWORD", password);
+            try
+            {
+                var entered = WinAPICredentialManager.GetCredentialsFromUserVista("Sign in", "Your password", "max", IntPtr.Zero);
+                Assert.Equal(new object[] { "max", password, password.Length }, new object[] { entered.UserName, entered.Password, entered.SecurePassword.Length });
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("JALLAVIK_CREDUI_USER", null);
+                Environment.SetEnvironmentVariable("JALLAVIK_CREDUI_PASSWORD", null);
+            }
+            Assert.Null(WinAPICredentialManager.GetCredentialsFromUserVista("Sign in", "Your password", "max", IntPtr.Zero));
+#pragma warning disable 612
+            var xp = System.Threading.Tasks.Task.Run(() => { bool save = false; return WinAPICredentialManager.GetCredentialsFromUserXP("jallavik", "Sign in", "Your password", ref save, c => c.UserName != ""); });
+#pragma warning restore 612
+            Assert.True(xp.Wait(5000));
+            Assert.Null(xp.Result);
         }
     }
 }

@@ -195,7 +195,7 @@ namespace Jallavik.Client.DatabaseAddinCommons
 
 		public object GetBinaryFieldValue(string bstrKey)
 		{
-			return _binaryfields[bstrKey];
+			return _binaryfields.ContainsKey(bstrKey) ? _binaryfields[bstrKey] : null;
 		}
 
 		public void SetBinaryFieldValue(string bstrKey, object varValue)

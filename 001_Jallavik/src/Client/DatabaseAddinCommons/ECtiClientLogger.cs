@@ -13,7 +13,8 @@ namespace Jallavik.Client.DatabaseAddinCommons
 
         public ECtiClientLogger()
         {
-            LogManager.Configuration = new XmlLoggingConfiguration(System.Xml.XmlReader.Create(Assembly.GetAssembly(GetType()).GetManifestResourceStream("Jallavik.Client.DatabaseAddinCommons.Resources.NLog_release.config")), System.Environment.CurrentDirectory);
+            using (var reader = System.Xml.XmlReader.Create(Assembly.GetAssembly(GetType()).GetManifestResourceStream("Jallavik.Client.DatabaseAddinCommons.Resources.NLog_release.config"), new System.Xml.XmlReaderSettings { CloseInput = true }))
+                LogManager.Configuration = new XmlLoggingConfiguration(reader, System.Environment.CurrentDirectory);
             var iid = new System.Guid("7f215712-536c-4857-aab2-c7f69969e31b"); //IID_PHOENIXCOMLOGHELPER
             NativeMethods.GetActiveObject(ref iid, new System.IntPtr(0), out _logPtr);
         }
@@ -21,7 +22,8 @@ namespace Jallavik.Client.DatabaseAddinCommons
         public void Dispose()
         {
             LogManager.Flush();
-            Marshal.FinalReleaseComObject(_logPtr);
+            if (_logPtr != null)
+                Marshal.FinalReleaseComObject(_logPtr);
             _logPtr = null;
         }
 

@@ -48,8 +48,9 @@ namespace Jallavik.Client.DatabaseAddinCommons
                 if (pattern[patIdx] == '?')
                 {
                     patIdx++;
-                    if (baseIdx < baseString.Length)
-                        baseIdx++;
+                    if (baseIdx >= baseString.Length)
+                        return false;
+                    baseIdx++;
                 }
                 else if (pattern[patIdx] == '*')
                 {
@@ -69,7 +70,8 @@ namespace Jallavik.Client.DatabaseAddinCommons
                         && pattern[patIdx] != '*');
 
                     int lengthMatched;
-                    int matchIndex = NativeMethods.FindNLSString(0, 0x3 | dwFlags,
+                    // literal text that ends the pattern after a '*' has to end the string
+                    int matchIndex = NativeMethods.FindNLSString(0, 0x3 | (patIdx == pattern.Length && dwFlags == 0x0 ? 0x200000 : dwFlags),
                         baseString.Substring(baseIdx), -1, pattern.Substring(patLast),
                         (patIdx - patLast), out lengthMatched);
 

@@ -170,6 +170,8 @@ namespace Jallavik.Client.DatabaseAddinCommons
             do
             {
                 i = NativeMethods.CredUIPromptForCredentials(ref cui, target, IntPtr.Zero, i, Username, 512, Password, 512, ref bSave, flags);
+                if (i == 1223) // ERROR_CANCELLED
+                    return null;
                 netCred = new NetworkCredential(Username.ToString(), Password.ToString());
             }
             while (!Validator(netCred));
@@ -253,7 +255,7 @@ namespace Jallavik.Client.DatabaseAddinCommons
             // see http://stackoverflow.com/questions/4181463/how-to-convert-securestring-to-system-string
 
             // allocate memory for the password string
-            IntPtr pPassword = Marshal.AllocHGlobal(255);
+            IntPtr pPassword = Marshal.AllocHGlobal(255 * 2);
             StringBuilder securestringUsername = new StringBuilder(255);
             StringBuilder securestringPassword = new StringBuilder(255);
 
@@ -273,7 +275,7 @@ namespace Jallavik.Client.DatabaseAddinCommons
                 // decode the authentification buffer and return the credentials
                 NativeMethods.CredUnPackAuthenticationBuffer(0, outAuthenticationBuffer, outBufferSize, securestringUsername, out lenUsername, securestringPassword, out lenDomain, pPassword, out lenPassword);
 
-                NetworkCredential ret = new NetworkCredential(securestringUsername.ToString(), PtrToSecureString(pPassword, lenPassword));
+                NetworkCredential ret = new NetworkCredential(securestringUsername.ToString(), PtrToSecureString(pPassword, lenPassword - 1)); // the length counts the terminating null
                 if (lenPassword > 0)
                     Marshal.ZeroFreeGlobalAllocUnicode(pPassword);
                 // return the credentials
