@@ -79,12 +79,13 @@ namespace Jallavik.Tests
                                 Event("ev3", "+1T14:00:00", "+1T15:00:00", "confidential", "opaque") } },
                         },
                     },
-                    new { email = "ole@example.org", contacts = new[] { Person("c101", "Ole", "Berg", new[] { "ole@berg.test" }) } },
+                    new { email = "ole@example.org", contacts = new[] { Person("c101", "Ole", "Berg", new[] { "ole@berg.test" }, null,
+                        new object[] { "photos", new[] { new { url = "https://lh3.googleusercontent.com/photos/ole", metadata = new { primary = true } } } }) } },
                     new { email = "many@example.org", contacts = Enumerable.Range(1, 1001).Select(i => Person("m" + i, "Person", "Number" + i)).ToArray() },
                     new { email = "failing@example.org", failing = new[] { new { api = "people", path = "/connections", status = 403, message = "Denied by the stand-in" } } },
                     new { email = "anna@example.org", contacts = new object[0], calendars = new[] { new { id = "anna@example.org", summary = "Anna", primary = true } } },
                 },
-                photos = new Dictionary<string, string> { { "photos/erika", "photo.png" } },
+                photos = new Dictionary<string, string> { { "photos/erika", "photo.png" }, { "photos/ole", "data.json" } },
             };
             File.WriteAllText(Path.Combine(Root, "data.json"), JsonConvert.SerializeObject(data));
 

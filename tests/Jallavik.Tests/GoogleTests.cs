@@ -128,6 +128,7 @@ namespace Jallavik.Tests
             var found = (IECOMContact4)host.Search(new FindOptions { MultifieldSearch = true, LastName = "berg" }, new string[0])[1];
             var ole = host.GetContact(found.EntryID, found.EntryIDStore);
             Assert.Equal(new[] { "Ole Berg", "people/c101", "ole@example.org" }, new[] { ole.DisplayName, ole.EntryID, ole.EntryIDStore });
+            Assert.False(ole._binaryfields.ContainsKey("jpegPhoto")); // a photo that is no picture is left out
             var erika = host.GetContact("people/c101", "max@example.org");
             Assert.Equal(new[] { "Erika Mustermann", "erika@example.org", "erika2@example.org", "erika3@example.org", "DB39" },
                 new[] { erika.DisplayName, erika.EMail, erika.EMail2, erika.EMail3, erika.EntryIDDB });
@@ -135,17 +136,22 @@ namespace Jallavik.Tests
             Assert.ThrowsAny<Exception>(() => ((ICOMDatabaseContactBase)host.AddIn).IsContactFromOwnInformationStore(new HostContact { EntryIDDB = "DB38" }));
         }
 
-        [Fact]
-        public void ACreatedContactAndItsPhotoReachTheServer()
+        /// <summary>A node is Available before it joins the valid nodes, which the system informations list.</summary>
+        static void WaitForValidNodes(Program host, int nodes)
         {
-            var host = Start(_google.Profile(GoogleFixture.Settings, "anna@example.org"), 0);
-            // the node is Available before it joins the valid nodes, which the system informations list
             object infos = null;
-            for (int i = 0; i < 100 && (infos as Array)?.GetLength(1) != 2; i++)
+            for (int i = 0; i < 100 && (infos as Array)?.GetLength(1) != nodes + 1; i++)
             {
                 Thread.Sleep(100);
                 host.AddIn.GetAddInSystemInformations(out infos);
             }
+        }
+
+        [Fact]
+        public void ACreatedContactAndItsPhotoReachTheServer()
+        {
+            var host = Start(_google.Profile(GoogleFixture.Settings, "anna@example.org"), 0);
+            WaitForValidNodes(host, 1);
             var contact = new HostContact { FirstName = "Anna", LastName = "Neu", DisplayName = "Anna Neu", EMail = "anna@example.org", Company = "Neu AG", PhoneMobile = "0172 555" };
             contact.SetBinaryFieldValue("jpegPhoto", File.ReadAllBytes(Path.Combine(_google.Root, "photo.png")));
             // the contact is then opened in the browser, which Mono cannot start
@@ -219,6 +225,17 @@ namespace Jallavik.Tests
 
             var team = Appointments(StartMax("CalendarFolderEntryID=max@example.org:team@group.calendar.google.com"));
             Assert.Equal(new object[] { "ev3", 2, 2, "Room ev3" }, new object[] { team.Single().EntryID, team.Single().Status, team.Single().Sensitivity, team.Single().Location });
+
+            // an account without a primary calendar adds none and keeps the others'
+            var withFailing = Start(_google.Profile(GoogleFixture.Settings, "max@example.org", "failing@example.org"), 4);
+            WaitForValidNodes(withFailing, 2);
+            var list = new COMAppointmentsList();
+            var notify = new AppointmentNotify();
+            ((ICOMDatabaseAppointmentBase)withFailing.AddIn).AttachAppointmentNotify(notify, 5, list);
+            for (int i = 0; i < 100 && list.Count < 2; i++)
+                Thread.Sleep(100);
+            ((ICOMDatabaseAppointmentBase)withFailing.AddIn).DetachAppointmentNotify(notify);
+            Assert.Equal(new[] { "ev1", "ev2" }, list.Cast<IECOMAppointment>().Select(a => a.EntryID));
         }
 
         /// <summary>Plays the user of the dialog that the add-in shows next.</summary>
@@ -242,18 +259,25 @@ namespace Jallavik.Tests
         }
 
         [Fact]
-        public void AddingAnAccountShowsTheSignInDialog()
+        public void AddingAnAccountShowsTheSignInDialogUntilTheSignInFails()
         {
             var host = StartMax();
-            string text = null;
-            var user = Answer("WaitForBrowserMsgBox", form =>
+            // a user who never answers closes the dialog after 20 s
+            var done = new ManualResetEvent(false);
+            var user = new Thread(() =>
             {
-                text = form.Controls.OfType<Label>().Single().Text;
-                form.CancelButton.PerformClick();
+                if (!done.WaitOne(20000))
+                    foreach (var form in Application.OpenForms.OfType<WaitForBrowserMsgBox>().ToList())
+                        form.Invoke((Action)form.Close);
             });
+            user.Start();
+            // Mono cannot start the browser, so the sign-in fails
             Assert.Null(((ICOMDatabaseContactSearch)host.AddIn).AddSearchNode(0));
+            done.Set();
             user.Join();
-            Assert.Equal("Your browser opens now. Sign in to your Google account and allow access.", text);
+            var dialog = WaitForBrowserMsgBox._instance;
+            Assert.Equal(DialogResult.Abort, dialog.DialogResult);
+            Assert.Equal("Your browser opens now. Sign in to your Google account and allow access.", dialog.Controls.OfType<Label>().Single().Text);
         }
 
         [Fact]

@@ -176,9 +176,9 @@ namespace Jallavik.Client.GoogleConnector
                             PeopleResource.GetRequest curReq = _peopleService.People.Get("people/me");
                             curReq.PersonFields = "emailAddresses";
                             Person result = curReq.Execute();
-                            if (result.EmailAddresses.Count > 0)
+                            if (result.EmailAddresses?.Count > 0)
                             {
-                                _owningSN._email = result.EmailAddresses.FirstOrDefault(x => x.Metadata.SourcePrimary.GetValueOrDefault()).Value;
+                                _owningSN._email = (result.EmailAddresses.FirstOrDefault(x => x.Metadata.SourcePrimary.GetValueOrDefault()) ?? result.EmailAddresses[0]).Value;
                             }
                         }
                         catch (Exception E)
@@ -251,6 +251,10 @@ namespace Jallavik.Client.GoogleConnector
                                     {
                                         _log.Warn("Error downloading photo: {0} : {1}",  contact.GetPhotoUri(), E.Message);
                                     }
+                                }
+                                catch (ArgumentException E)
+                                {
+                                    _log.Warn("Error converting photo: {0} : {1}", contact.GetPhotoUri(), E.Message);
                                 }
                             }
                         }

@@ -298,7 +298,8 @@ namespace Jallavik.Client.GoogleConnector
                     if (node.GetCalendarSvc() != null)
                     {
                         var gcle = node.GetCalendarSvc().GetPrimaryCalendar();
-                    EnabledCalendars.Add(new Tuple<string, string>(node._email, gcle.Id));
+                        if (gcle != null)
+                            EnabledCalendars.Add(new Tuple<string, string>(node._email, gcle.Id));
                     }
                 }
 
@@ -524,6 +525,8 @@ namespace Jallavik.Client.GoogleConnector
                 _log.Debug("cannot find SN with ID " + (pContact as ECtiClientLib.IECOMContact4).EntryIDStore + ", fallback to default");
                 sn = ValidSearchnodes.First();
             }
+            if (sn == null)
+                throw Marshal.GetExceptionForHR(unchecked((int)0x80004005));
 
             Process.Start(sn.GetContactsSvc().GetUriForContact(pContact as ECtiClientLib.IECOMContact4));
         }

@@ -218,9 +218,10 @@ namespace Jallavik.Client.GoogleConnector
                 string tokenStr = String.Empty;
                 // Polls every 100 ms and reads the text box through Invoke, because the control
                 // belongs to the UI thread. Any non-empty text ends the wait and is used as the
-                // code.
+                // code; a cancelled sign-in ends it with an exception.
                 while (String.IsNullOrEmpty(tokenStr))
                 {
+                    taskCancellationToken.ThrowIfCancellationRequested();
                     System.Threading.Thread.Sleep(100);
                     manualBox.Invoke((Action)(() =>
                     {
@@ -248,8 +249,8 @@ namespace Jallavik.Client.GoogleConnector
             {
 
 
-                // A node that is not Available adds nothing and raises no error.
-                if (State != GoogleConnectorState.Available)
+                // A node that is not Available, or has contacts disabled, adds nothing and raises no error.
+                if (State != GoogleConnectorState.Available || _contacts == null)
                 {
                     _log.Trace("state != available");
                     return;

@@ -103,7 +103,7 @@ namespace Jallavik.Client.GoogleConnector
             {
                 try
                 {
-                    RegistryKey clientKey = Registry.CurrentUser.OpenSubKey("Software\\JALLAVIK\\UCServer4\\Client");
+                    using (RegistryKey clientKey = Registry.CurrentUser.OpenSubKey("Software\\JALLAVIK\\UCServer4\\Client"))
                     if (clientKey != null)
                     {
                         return (int)clientKey.GetValue("GoogleUpdateRate", DefaultRefreshFrequency);

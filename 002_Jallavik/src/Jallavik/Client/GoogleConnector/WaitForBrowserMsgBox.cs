@@ -41,14 +41,16 @@ namespace Jallavik.Client.GoogleConnector
             }
 
             // Sign-in runs on a pool thread so the UI thread stays free for the receiver's Invoke
-            // calls.
+            // calls; the dialog is closed back on the UI thread, with Abort when the sign-in failed.
             Task.Factory.StartNew(() =>
             {
 
                 var result = _initTask(_clientId).Result;
-                DialogResult = DialogResult.OK;
+            }).ContinueWith(t =>
+            {
+                DialogResult = t.Exception == null ? DialogResult.OK : DialogResult.Abort;
                 Close();
-            });
+            }, TaskScheduler.FromCurrentSynchronizationContext());
         }
     }
 }
