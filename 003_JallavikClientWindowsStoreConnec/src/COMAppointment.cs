@@ -43,7 +43,7 @@ namespace Jallavik.Client.WindowsStoreConnector
             result.Body = app.Details;
             result.DataSource = Translations.IDS_WCS_DATABASENAME;
             result.Duration = (int)Math.Ceiling(app.Duration.TotalMinutes);
-            result.End = app.StartTime.DateTime.ToUniversalTime().Add(app.Duration);
+            result.End = app.StartTime.UtcDateTime.Add(app.Duration);
             result.EntryID = app.RoamingId;
             result.Importance = 1;
             result.InstanceKey = app.RoamingId;
@@ -61,7 +61,7 @@ namespace Jallavik.Client.WindowsStoreConnector
                     result.Sensitivity = 1;
                     break;
             }
-            result.Start = app.StartTime.DateTime.ToUniversalTime();
+            result.Start = app.StartTime.UtcDateTime;
             switch (app.BusyStatus)
             {
                 case AppointmentBusyStatus.Busy:

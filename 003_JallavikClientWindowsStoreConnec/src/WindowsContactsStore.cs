@@ -96,17 +96,18 @@ namespace Jallavik.Client.WindowsStoreConnector
                 yield return list;
         }
 
-        internal async void OpenContact(string id)
+        internal async Task OpenContact(string id)
         {
             Uri uri = new Uri($"ms-people:viewcontact?ContactId={Uri.EscapeUriString(id)}");
             bool success = await Launcher.LaunchUriAsync(uri, _options);
             if (!success)
             {
                 LaunchQuerySupportStatus status = await Launcher.QueryUriSupportAsync(uri, LaunchQuerySupportType.Uri);
+                throw new Exception(string.Format("Could not launch OpenContactURI, supported:{0}", status));
             }
         }
 
-        internal async void CreateContact(IECOMContact4 contact)
+        internal async Task CreateContact(IECOMContact4 contact)
         {
             var stream = await ContactManager.ConvertContactToVCardAsync(WCSConverter.ToWinContact(contact), 2000);
 
@@ -118,7 +119,7 @@ namespace Jallavik.Client.WindowsStoreConnector
                 str = reader.ReadString(loaded);
             }
 
-            Uri uri = new Uri($"ms-people:viewcontact?Contact={Uri.EscapeUriString(str)}");
+            Uri uri = new Uri($"ms-people:viewcontact?Contact={Uri.EscapeDataString(str)}");
             bool success = await Launcher.LaunchUriAsync(uri, _options);
             if (!success)
             {

@@ -126,7 +126,7 @@ namespace Jallavik.Client.WindowsStoreConnector
         #region ICOMDatabaseContactInspector
         public void CreateContact(object pContact, string bstrFolderEntryID, string bstrFolderStoreID, ICOMDatabaseItemEvents pEventSinkHandler)
         {
-            _store.CreateContact((IECOMContact4)pContact);
+            _store.CreateContact((IECOMContact4)pContact).GetAwaiter().GetResult();
         }
 
         public void IsContactFieldAvailable(uint ulPropertyTag, string bstrFolderEntryID, string bstrFolderStoreID)
@@ -143,7 +143,7 @@ namespace Jallavik.Client.WindowsStoreConnector
 
         public void OpenContact(object pContact, ICOMDatabaseItemEvents pEventSinkHandler)
         {
-            _store.OpenContact(((IECOMContact4)pContact).EntryID);
+            _store.OpenContact(((IECOMContact4)pContact).EntryID).GetAwaiter().GetResult();
         }
         #endregion
 

@@ -118,18 +118,30 @@ namespace Jallavik.Tests
             Start();
             ((ICOMDatabaseContactInspector)_host.AddIn).IsContactInspectorAvailable();
             _host.Run("open-contact Work/max Work");
-            _host.Run("create-contact FirstName=Anna LastName=Neu EMail=anna@example.org PhoneMobile=0172 555 PrivateAddressCity=Bochum");
-            var log = Path.Combine(_root, "launched.log");
-            for (int i = 0; i < 100 && (!File.Exists(log) || File.ReadAllLines(log).Length < 2); i++)
-                Thread.Sleep(50);
-            // both launches run on their own tasks, in either order
-            var launched = File.ReadAllLines(log);
-            Assert.Contains("ms-people:viewcontact?ContactId=Work/max", launched);
-            var vcard = Uri.UnescapeDataString(launched.Single(l => l.Contains("Contact=BEGIN")));
-            Assert.StartsWith("ms-people:viewcontact?Contact=BEGIN:VCARD", vcard);
+            _host.Run("create-contact FirstName=Anna LastName=Neu Company=Neu & Co EMail=anna@example.org PhoneMobile=0172 555 PrivateAddressCity=Bochum");
+            var launched = File.ReadAllLines(Path.Combine(_root, "launched.log"));
+            Assert.Equal("ms-people:viewcontact?ContactId=Work/max", launched[0]);
+            // the People app reads the vCard as the query's Contact value
+            var vcard = System.Web.HttpUtility.ParseQueryString(new Uri(launched[1]).Query)["Contact"];
+            Assert.StartsWith("BEGIN:VCARD", vcard);
             Assert.Contains("N:Neu;Anna;;;", vcard);
+            Assert.Contains("ORG:Neu & Co;", vcard);
             Assert.Contains("TEL;TYPE=CELL:+49172555", vcard);
             Assert.Contains("ADR;TYPE=HOME:;;;Bochum;;;", vcard);
+
+            // a People app that cannot be launched fails the host's call
+            Write("failing/xdg-open", "#!/bin/sh", "exit 3");
+            System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(_root, "failing", "xdg-open")).WaitForExit();
+            var path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", Path.Combine(_root, "failing") + ":" + path);
+            try
+            {
+                Assert.ThrowsAny<Exception>(() => ((ICOMDatabaseContactInspector)_host.AddIn).CreateContact(new HostContact { LastName = "Neu" }, "", "", new ItemEvents()));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
         }
 
         [Fact]
