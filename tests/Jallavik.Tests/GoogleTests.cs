@@ -204,12 +204,13 @@ namespace Jallavik.Tests
             Assert.Contains("Couldn't find executable https://calendar.google.com/calendar/render", output);
         }
 
-        static List<IECOMAppointment> Appointments(Program host, ICOMDatabaseAppointmentNotify notify = null)
+        /// <summary>The appointments once each of the given number of nodes has loaded its calendars.</summary>
+        static List<IECOMAppointment> Appointments(Program host, int nodes = 1)
         {
             var list = new COMAppointmentsList();
-            var n = notify as AppointmentNotify ?? new AppointmentNotify();
+            var n = new AppointmentNotify();
             ((ICOMDatabaseAppointmentBase)host.AddIn).AttachAppointmentNotify(n, 5, list);
-            for (int i = 0; i < 100 && n.Reloads == 0; i++)
+            for (int i = 0; i < 100 && n.Reloads < nodes; i++)
                 Thread.Sleep(100);
             ((ICOMDatabaseAppointmentBase)host.AddIn).DetachAppointmentNotify(n);
             return list.Cast<IECOMAppointment>().ToList();
@@ -229,13 +230,7 @@ namespace Jallavik.Tests
             // an account without a primary calendar adds none and keeps the others'
             var withFailing = Start(_google.Profile(GoogleFixture.Settings, "max@example.org", "failing@example.org"), 4);
             WaitForValidNodes(withFailing, 2);
-            var list = new COMAppointmentsList();
-            var notify = new AppointmentNotify();
-            ((ICOMDatabaseAppointmentBase)withFailing.AddIn).AttachAppointmentNotify(notify, 5, list);
-            for (int i = 0; i < 100 && list.Count < 2; i++)
-                Thread.Sleep(100);
-            ((ICOMDatabaseAppointmentBase)withFailing.AddIn).DetachAppointmentNotify(notify);
-            Assert.Equal(new[] { "ev1", "ev2" }, list.Cast<IECOMAppointment>().Select(a => a.EntryID));
+            Assert.Equal(new[] { "ev1", "ev2" }, Appointments(withFailing, 2).Select(a => a.EntryID));
         }
 
         /// <summary>Plays the user of the dialog that the add-in shows next.</summary>
