@@ -16,7 +16,7 @@ namespace Jallavik.Client.DatabaseAddinCommons
             using (var reader = System.Xml.XmlReader.Create(Assembly.GetAssembly(GetType()).GetManifestResourceStream("Jallavik.Client.DatabaseAddinCommons.Resources.NLog_release.config"), new System.Xml.XmlReaderSettings { CloseInput = true }))
                 LogManager.Configuration = new XmlLoggingConfiguration(reader, System.Environment.CurrentDirectory);
             var iid = new System.Guid("7f215712-536c-4857-aab2-c7f69969e31b"); //IID_PHOENIXCOMLOGHELPER
-            NativeMethods.GetActiveObject(ref iid, new System.IntPtr(0), out _logPtr);
+            NativeMethods.GetActiveObject(ref iid, System.IntPtr.Zero, out _logPtr);
         }
 
         public void Dispose()

@@ -19,7 +19,7 @@ namespace Jallavik.Client.DatabaseAddinCommons
                 return;
 
             var clsId = new System.Guid("76E46409-B944-4717-A9D9-6A665FE1AD72");
-            NativeMethods.GetActiveObject(ref clsId, new System.IntPtr(0), out ptrLocationManager);
+            NativeMethods.GetActiveObject(ref clsId, System.IntPtr.Zero, out ptrLocationManager);
 
             var iDd = new System.Guid("E11CA9C9-C8AC-4916-B8DB-5A2F204CC85D");
             ((System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)ptrLocationManager).FindConnectionPoint(ref iDd, out _connectionPoint);

@@ -20,7 +20,7 @@ namespace Jallavik.Client.DatabaseAddinCommons
             object instance;
             System.Guid rclsid = new System.Guid("1E8D5966-7D0A-4444-AAE2-BBD08B58579F");
 
-            if (NativeMethods.GetActiveObject(ref rclsid, new System.IntPtr(0), out instance) >= 0)
+            if (NativeMethods.GetActiveObject(ref rclsid, System.IntPtr.Zero, out instance) >= 0)
             {
                 return ((IMainSettings)instance).GetSettingsString(key, "", true);
             }
@@ -40,7 +40,7 @@ namespace Jallavik.Client.DatabaseAddinCommons
         {
             object instance;
             System.Guid rclsid = new System.Guid("1E8D5966-7D0A-4444-AAE2-BBD08B58579F");
-            if (NativeMethods.GetActiveObject(ref rclsid, new System.IntPtr(0), out instance) >= 0)
+            if (NativeMethods.GetActiveObject(ref rclsid, System.IntPtr.Zero, out instance) >= 0)
             {
                 return ((IMainSettings)instance).GetSettingsDWORD(key, dwDefault, bUserValue, dwMinValue, dwMaxValue);
             }

@@ -170,7 +170,7 @@ namespace Jallavik.Client.DatabaseAddinCommons
             do
             {
                 i = NativeMethods.CredUIPromptForCredentials(ref cui, target, IntPtr.Zero, i, Username, 512, Password, 512, ref bSave, flags);
-                if (i == 1223) // ERROR_CANCELLED
+                if (i == (int)NativeMethods.CredUIReturnCodes.ERROR_CANCELLED)
                     return null;
                 netCred = new NetworkCredential(Username.ToString(), Password.ToString());
             }
@@ -267,7 +267,7 @@ namespace Jallavik.Client.DatabaseAddinCommons
                 uint save = 0;
                 uint res = NativeMethods.CredUIPromptForWindowsCredentials(ref cui, lastError, ref save, inAuthenticationBuffer, (uint)inBufferSize, out outAuthenticationBuffer, out outBufferSize, IntPtr.Zero, flags);
 
-                if (res == 1223) // If the user cancelled credentials (ERROR_CANCELLED) we will get 0 for save and 0 authentification buffer
+                if (res == (uint)NativeMethods.CredUIReturnCodes.ERROR_CANCELLED) // If the user cancelled credentials we will get 0 for save and 0 authentification buffer
                 {
                     // let the call go out
                     return null;

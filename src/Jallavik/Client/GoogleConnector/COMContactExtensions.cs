@@ -45,7 +45,7 @@ namespace Jallavik.Client.GoogleConnector
 			COMContact c = new COMContact();
 			try
 			{
-				c.EntryIDDB = "DB39";
+				c.EntryIDDB = Statics.DB_ID;
 				c.EntryID = input.ResourceName;
 				c.EntryIDStore = "google";
 				c.DatabaseName = "google";

@@ -206,7 +206,7 @@ namespace Jallavik.Client.GoogleConnector
                     {
                         var contacts = new List<COMContact>();
                         PeopleResource.ConnectionsResource.ListRequest request = _peopleService.People.Connections.List("people/me");
-                        request.PersonFields = "names,addresses,emailAddresses,organizations,phoneNumbers,photos";
+                        request.PersonFields = Statics.PersonRequestMask;
                         request.PageSize = 2000;
 
                         do

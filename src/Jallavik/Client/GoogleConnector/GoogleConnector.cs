@@ -157,12 +157,12 @@ namespace Jallavik.Client.GoogleConnector
 
         string ICOMAddInDatabase.GetDatabaseID()
         {
-            return "DB39";
+            return Statics.DB_ID;
         }
 
         string ICOMAddInDatabase.GetDatabaseName()
         {
-            return "Google";
+            return Statics.DatabaseName;
         }
 
         string ICOMAddInDatabase.GetDatabaseStoreID()
@@ -695,7 +695,7 @@ namespace Jallavik.Client.GoogleConnector
 
         void ICOMDatabaseContactBase.IsContactFromOwnInformationStore(object pContact)
         {
-            if ((pContact as ECtiClientLib.IECOMContact4).EntryIDDB != "DB39")
+            if ((pContact as ECtiClientLib.IECOMContact4).EntryIDDB != Statics.DB_ID)
             {
                 throw Marshal.GetExceptionForHR(unchecked((int)0x80004005));
             }

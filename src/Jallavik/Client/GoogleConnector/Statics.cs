@@ -103,7 +103,7 @@ namespace Jallavik.Client.GoogleConnector
             {
                 try
                 {
-                    using (RegistryKey clientKey = Registry.CurrentUser.OpenSubKey("Software\\JALLAVIK\\UCServer4\\Client"))
+                    using (RegistryKey clientKey = Registry.CurrentUser.OpenSubKey(Jallavik.Shared.Pcoem.Constants.PCOEM_RegCtiClientMain))
                     if (clientKey != null)
                     {
                         return (int)clientKey.GetValue("GoogleUpdateRate", DefaultRefreshFrequency);

@@ -27,14 +27,14 @@ namespace Jallavik.Client.WindowsStoreConnector
                 if (hr >= 0)
                 {
                     IDS_WCS_DATABASENAME = ((IUIHelper)obj).LoadResString(38000);
-                    IDS_CONTACTS = ((IUIHelper)obj).LoadResString(2000);
-                    IDS_CATEGORY_CALENDAR = ((IUIHelper)obj).LoadResString(1792);
+                    IDS_CONTACTS = ((IUIHelper)obj).LoadResString((int)ResourceID.IDS_CONTACTS);
+                    IDS_CATEGORY_CALENDAR = ((IUIHelper)obj).LoadResString((int)ResourceID.IDS_CATEGORY_CALENDAR);
                     IDS_WCS_KONTAKTLISTE = ((IUIHelper)obj).LoadResString(38001);
                     IDS_WCS_KONTAKTLISTEN_FORMATSTRING = ((IUIHelper)obj).LoadResString(38002);
                     IDS_SERVER = ((IUIHelper)obj).LoadResString(1261);
                     IDS_PATH = ((IUIHelper)obj).LoadResString(1343);
                     IDS_EMAIL = ((IUIHelper)obj).LoadResString(1175);
-                    IDS_UNKNOWN = ((IUIHelper)obj).LoadResString(1627);
+                    IDS_UNKNOWN = ((IUIHelper)obj).LoadResString((int)ResourceID.IDS_UNKNOWN);
                     Marshal.ReleaseComObject(obj);
                 }
                 obj = null;

@@ -20,7 +20,7 @@ namespace Jallavik.Client.WindowsStoreConnector
             DatabaseAddinCommons.COMContact output = new DatabaseAddinCommons.COMContact();
             output.EntryID = winContact.Id;
             output.EntryIDStore = winContact.ContactListId;
-            output.EntryIDDB = "DB38";
+            output.EntryIDDB = Statics.DB_ID;
             output.DatabaseName = Translations.IDS_WCS_DATABASENAME;
 
             output.FirstName = winContact.FirstName;
