@@ -112,8 +112,7 @@ namespace Jallavik.Client.DatabaseAddinCommons
                 compareMail = string.Concat(splitField.Skip(1));
             }
 
-            bool bExchangeHit = WildcardCompare(compareMail, comparePattern);
-            return bExchangeHit;
+            return WildcardCompare(compareMail, comparePattern);
         }
 
         /// <summary>

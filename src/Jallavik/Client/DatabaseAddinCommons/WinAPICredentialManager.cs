@@ -125,7 +125,7 @@ namespace Jallavik.Client.DatabaseAddinCommons
                 }
                 catch (Exception)
                 {
-                    return new NetworkCredential(cr.userName, "".ToString());
+                    return new NetworkCredential(cr.userName, "");
                 }
             }
             catch (Exception)
@@ -151,8 +151,7 @@ namespace Jallavik.Client.DatabaseAddinCommons
         [Obsolete]
         static public NetworkCredential GetCredentialsFromUserXP(string target, String pszCaptionText, String pszMessageText, ref bool bSave, Func<NetworkCredential, bool> Validator)
         {
-            NativeMethods.CREDUI_FLAGS flags = 0;
-            flags = NativeMethods.CREDUI_FLAGS.EXCLUDE_CERTIFICATES | NativeMethods.CREDUI_FLAGS.SHOW_SAVE_CHECK_BOX | NativeMethods.CREDUI_FLAGS.ALWAYS_SHOW_UI | NativeMethods.CREDUI_FLAGS.PERSIST | NativeMethods.CREDUI_FLAGS.GENERIC_CREDENTIALS;
+            NativeMethods.CREDUI_FLAGS flags = NativeMethods.CREDUI_FLAGS.EXCLUDE_CERTIFICATES | NativeMethods.CREDUI_FLAGS.SHOW_SAVE_CHECK_BOX | NativeMethods.CREDUI_FLAGS.ALWAYS_SHOW_UI | NativeMethods.CREDUI_FLAGS.PERSIST | NativeMethods.CREDUI_FLAGS.GENERIC_CREDENTIALS;
 
             StringBuilder Username = new StringBuilder(512);
             StringBuilder Password = new StringBuilder(512);
@@ -226,8 +225,7 @@ namespace Jallavik.Client.DatabaseAddinCommons
         /// <param name="hwnd">The window handle of the owner window</param>
         static public NetworkCredential GetCredentialsFromUserVista(String pszCaptionText, String pszMessageText, String userName, IntPtr hwnd, int lastError = 0)
         {
-            NativeMethods.CREDUI_FLAGS_VISTA flags = 0;
-            flags = NativeMethods.CREDUI_FLAGS_VISTA.CREDUIWIN_GENERIC;
+            NativeMethods.CREDUI_FLAGS_VISTA flags = NativeMethods.CREDUI_FLAGS_VISTA.CREDUIWIN_GENERIC;
             NativeMethods.CREDUI_INFO cui = new NativeMethods.CREDUI_INFO();
             cui.cbSize = Marshal.SizeOf(typeof(NativeMethods.CREDUI_INFO));
             cui.hbmBanner = IntPtr.Zero;

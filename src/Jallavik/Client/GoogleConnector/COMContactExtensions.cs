@@ -99,7 +99,7 @@ namespace Jallavik.Client.GoogleConnector
 					{
 						if (input.Names == null || input.Names.Count == 0)
 						{
-							c.DisplayName = input.PhoneNumbers.First().Value.ToString();
+							c.DisplayName = input.PhoneNumbers.First().Value;
 						}
 					}
 					int before = input.PhoneNumbers.Count;
@@ -222,10 +222,6 @@ namespace Jallavik.Client.GoogleConnector
 						c.OtherAddressState = addr.Region;
 						c.OtherAddressStreet = addr.StreetAddress;
 					}
-				}
-				if (input.ImClients != null)
-				{
-					int count = input.ImClients.Count;
 				}
 				if (input.Urls != null && input.Urls.Count > 0)
 				{

@@ -457,8 +457,7 @@ namespace Jallavik.Client.GoogleConnector
         #region ICOMDatabaseContactInspector
         void ICOMDatabaseContactInspector.CreateContact(object pContact, string bstrFolderEntryID, string bstrFolderStoreID, ICOMDatabaseItemEvents pEventSinkHandler)
         {
-            SearchNode sn = null;
-            sn = ValidSearchnodes.FirstOrDefault(x => x._email == bstrFolderStoreID);
+            var sn = ValidSearchnodes.FirstOrDefault(x => x._email == bstrFolderStoreID);
             if (sn == null)
             {
                 if (ValidSearchnodes.Count > 0)
@@ -547,7 +546,7 @@ namespace Jallavik.Client.GoogleConnector
         {
             if (lFolderType == 1)
             {
-                PCObjectModel.OpenFolderChooser(this, (int)lhWndParent, ref pbstrFolderEntryID, ref pbstrFolderStoreID, 1, true);
+                PCObjectModel.OpenFolderChooser(this, lhWndParent, ref pbstrFolderEntryID, ref pbstrFolderStoreID, 1, true);
             }
             else if (lFolderType == 3)
             {

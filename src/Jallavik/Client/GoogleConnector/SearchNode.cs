@@ -119,7 +119,7 @@ namespace Jallavik.Client.GoogleConnector
 
                 State = GoogleConnectorState.Available;
 
-                return (credential);
+                return credential;
             }
             catch (TokenResponseException e)
             {
@@ -186,10 +186,8 @@ namespace Jallavik.Client.GoogleConnector
         /// </summary>
         public ICOMDatabaseSearchNode Clone()
         {
-            var cl = new SearchNode(_owningGoogleConnector, GoogleConnectorState.Invalid);
             _log.Trace("Cloning "+_email);
-            var copy = (SearchNode)MemberwiseClone();
-            return copy;
+            return (SearchNode)MemberwiseClone();
         }
 
         /// <summary>

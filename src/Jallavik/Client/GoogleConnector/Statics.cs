@@ -42,7 +42,7 @@ namespace Jallavik.Client.GoogleConnector
                         "GoogleAuthStore");
 
                     if (!string.IsNullOrEmpty(storePath))
-                        return (storePath);
+                        return storePath;
                 }
                 catch (Exception)
                 {

@@ -44,8 +44,7 @@ namespace Jallavik.Client.GoogleConnector
             // calls; the dialog is closed back on the UI thread, with Abort when the sign-in failed.
             Task.Factory.StartNew(() =>
             {
-
-                var result = _initTask(_clientId).Result;
+                _initTask(_clientId).Wait();
             }).ContinueWith(t =>
             {
                 DialogResult = t.Exception == null ? DialogResult.OK : DialogResult.Abort;

@@ -48,7 +48,7 @@ namespace Jallavik.Client.WindowsStoreConnector
             result.Importance = 1;
             result.InstanceKey = app.RoamingId;
             result.Location = app.Location;
-            result.OwnerName = app.Organizer?.DisplayName ?? null;
+            result.OwnerName = app.Organizer?.DisplayName;
             switch (app.Sensitivity)
             {
                 case AppointmentSensitivity.Public:

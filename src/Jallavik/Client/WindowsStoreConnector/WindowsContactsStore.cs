@@ -85,8 +85,7 @@ namespace Jallavik.Client.WindowsStoreConnector
 
         async Task<IEnumerable<ContactList>> FindContactListsAsync()
         {
-            var l = await _contactsStore.FindContactListsAsync();
-            return l;
+            return await _contactsStore.FindContactListsAsync();
         }
 
         internal IEnumerable<ContactList> GetContactLists()
