@@ -5,7 +5,7 @@ namespace Jallavik.Client.DatabaseAddinCommons
 {
     public class LocationManager
     {
-        private int _locationManagerEvenHandlerpdwCookie;
+        private int _locationManagerEventHandlerCookie;
 
         private LocationManagerEventHandler _locManagerEventHandler;
 
@@ -21,13 +21,13 @@ namespace Jallavik.Client.DatabaseAddinCommons
             var clsId = new System.Guid("76E46409-B944-4717-A9D9-6A665FE1AD72");
             NativeMethods.GetActiveObject(ref clsId, System.IntPtr.Zero, out ptrLocationManager);
 
-            var iDd = new System.Guid("E11CA9C9-C8AC-4916-B8DB-5A2F204CC85D");
-            ((System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)ptrLocationManager).FindConnectionPoint(ref iDd, out _connectionPoint);
+            var iid = new System.Guid("E11CA9C9-C8AC-4916-B8DB-5A2F204CC85D");
+            ((System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)ptrLocationManager).FindConnectionPoint(ref iid, out _connectionPoint);
 
             if (_connectionPoint != null)
             {
                 _locManagerEventHandler = new LocationManagerEventHandler((IECOMLocationManager)ptrLocationManager);
-                _connectionPoint.Advise(_locManagerEventHandler, out _locationManagerEvenHandlerpdwCookie);
+                _connectionPoint.Advise(_locManagerEventHandler, out _locationManagerEventHandlerCookie);
             }
 
             Task.Factory.StartNew(() =>
@@ -40,8 +40,8 @@ namespace Jallavik.Client.DatabaseAddinCommons
         {
             try
             {
-                if (_locationManagerEvenHandlerpdwCookie != 0)
-                    _connectionPoint.Unadvise(_locationManagerEvenHandlerpdwCookie);
+                if (_locationManagerEventHandlerCookie != 0)
+                    _connectionPoint.Unadvise(_locationManagerEventHandlerCookie);
 
                 ptrLocationManager = null;
             }
@@ -77,23 +77,23 @@ namespace Jallavik.Client.DatabaseAddinCommons
 
     class LocationManagerEventHandler : IECOMLocationManagerEvents
     {
-        private IECOMLocationManager p_LocationManager;
+        private IECOMLocationManager _locationManager;
 
         public LocationManagerEventHandler(IECOMLocationManager locationManager)
         {
-            p_LocationManager = locationManager;
+            _locationManager = locationManager;
         }
 
         public void OnLocationChanged(string bstrLocationID)
         {
             NativeMethods.SetCurrentLocationID(bstrLocationID);
-            var s = p_LocationManager.GetLocationInformationData(bstrLocationID);
+            var s = _locationManager.GetLocationInformationData(bstrLocationID);
             NativeMethods.SetLocationData(bstrLocationID, s);
         }
 
         public void OnLocationInformationChanged(string bstrLocationID)
         {
-            var s = p_LocationManager.GetLocationInformationData(bstrLocationID);
+            var s = _locationManager.GetLocationInformationData(bstrLocationID);
             NativeMethods.SetLocationData(bstrLocationID, s);
         }
     }

@@ -607,7 +607,7 @@ namespace Jallavik.Client.GoogleConnector
             {
                 ret.Add(new Tuple<string, string>(sn._email, sn._email));
             }
-            return ConvertTo2DSafearray2(ret.ToArray());
+            return ConvertTo2DSafearrayOfRows(ret.ToArray());
         }
 
         public object GetChildFolders(string bstrFolderID, string bstrFolderStoreID)
@@ -632,7 +632,7 @@ namespace Jallavik.Client.GoogleConnector
             }
             return array;
         }
-        public static Array ConvertTo2DSafearray2(Tuple<string, string>[] infos)
+        public static Array ConvertTo2DSafearrayOfRows(Tuple<string, string>[] infos)
         {
             Array array = Array.CreateInstance(typeof(string), new Int32[] { infos.Length, 2 });
             Int32 i = 0;
